@@ -238,6 +238,11 @@ namespace PRIRETIX
 
     public class HTMLHelper
     {
+        static HTMLHelper()
+        {
+            Encoding.RegisterProvider(CodePagesEncodingProvider.Instance);
+        }
+
         public static string ParseHtml(string html)
         {
             // Only tags are removed. Text inside script and style elements stays, and &nbsp; is
