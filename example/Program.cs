@@ -20,10 +20,7 @@ class Program
         indexer.AddRecord(args[0]);
         foreach (string url in urls)
         {
-            if (!String.IsNullOrEmpty(url))
-            {
-                indexer.AddRecord(url);
-            }
+            indexer.AddRecord(url);
         }
         indexer.Index();
 

@@ -173,13 +173,13 @@ namespace PRIRETIX
                     }
                     else if (!href.Contains(RootURL))
                     {
-                        // Absolute links to other sites are skipped.
-                        if (href.StartsWith("http"))
+                        // Absolute links to other sites, fragments, mail and script links are skipped.
+                        if (href.StartsWith("http") || href.StartsWith("#") || href.StartsWith("mailto:") || href.StartsWith("javascript:"))
                             continue;
                         href = RootURL + "/" + href;
                     }
                 }
-                if (URLList.Contains(href))
+                if (String.IsNullOrEmpty(href) || URLList.Contains(href))
                 {
                     continue;
                 }
@@ -217,14 +217,14 @@ namespace PRIRETIX
                     }
                     else if (!href.Contains(RootURL))
                     {
-                        if (href.StartsWith("http"))
+                        if (href.StartsWith("http") || href.StartsWith("#") || href.StartsWith("mailto:") || href.StartsWith("javascript:"))
                             continue;
                         href = RootURL + "/" + href;
                     }
                 }
 
 
-                if (URLList.Contains(href))
+                if (String.IsNullOrEmpty(href) || URLList.Contains(href))
                 {
                     continue;
                 }

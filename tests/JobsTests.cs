@@ -54,7 +54,7 @@ public class JobsTests : IDisposable
     [Fact]
     public void CrawlReturnsEachSiteLinkOnce()
     {
-        pages["/"] = "<html><body><a href=\"/a.html\">A</a><p><a href=\"b.html\">B</a></p><a href=\"" + root + "/c.html\">C</a>"
+        pages["/"] = "<html><body><a href=\"/a.html\">A</a><a name=\"n\">N</a><p><a href=\"b.html\">B</a></p><a href=\"" + root + "/c.html\">C</a>"
             + "<a href=\"http://elsewhere.test/x\">X</a><a href=\"/a.html\">A</a></body></html>";
         Seeker seeker = new Seeker { RootURL = root };
 
