@@ -71,10 +71,9 @@ namespace PRIRETIX
         IndexSearcher searcher;
         public Searcher(string indexfilesloaction)
         {
-            string indexfilespath = indexfilesloaction;
             // false opens an existing index without clearing it. The folder must already hold a
             // closed index written by Indexer.
-            FSDirectory fsd = FSDirectory.GetDirectory(indexfilespath, false);
+            FSDirectory fsd = FSDirectory.GetDirectory(indexfilesloaction, false);
             searcher = new IndexSearcher(fsd);
 
         }
