@@ -9,14 +9,14 @@ using Lucene.Net.QueryParsers;
 using PRIRETIX;
 using Xunit;
 
-public class JobsTests : IDisposable
+public class SiteSearchTests : IDisposable
 {
     const string Span = "<span style=\"color:red;font-weight:bold\">";
     readonly HttpListener listener = new HttpListener();
     readonly Dictionary<string, string> pages = new Dictionary<string, string>();
     readonly string root;
 
-    public JobsTests()
+    public SiteSearchTests()
     {
         TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
         probe.Start();
